@@ -70,6 +70,17 @@ namespace Interop.PdfShapeLib {
     }
     
     [System.Runtime.InteropServices.ComImportAttribute()]
+    [System.Runtime.InteropServices.GuidAttribute("78911326-7FCD-4E5C-8EC5-48F3C27D8DC6")]
+    [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
+    public interface _DPdfShapeEvents {
+    }
+    
+    [System.Runtime.InteropServices.ComVisibleAttribute(false)]
+    [System.Runtime.InteropServices.ComEventInterfaceAttribute(typeof(_DPdfShapeEvents), typeof(_DPdfShapeEvents_EventProvider))]
+    public interface _DPdfShapeEvents_Event {
+    }
+    
+    [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("7FD41945-BEF5-42CA-B560-A50B91BAF7E9")]
     [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
     public interface IFieldStorage {
