@@ -6,6 +6,8 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 
+[assembly: BootstrapperApplication(typeof(BootstrapperCustomization.MainBootstapperApplication))]
+
 namespace BootstrapperCustomization
 {
     /// <summary>
@@ -15,6 +17,9 @@ namespace BootstrapperCustomization
     /// </summary>
     class MainBootstapperApplication : BootstrapperApplication
     {
+        // The caption of every message box and the wizard's title.
+        public const string Caption = "CenoPDF Setup";
+
         public static MainBootstapperApplication Instance { get; private set; }
 
         public static Dispatcher Dispatcher { get; set; }
@@ -132,7 +137,7 @@ namespace BootstrapperCustomization
         public MessageBoxResult DoShowMessage(string message, MessageBoxButton btn, MessageBoxImage icon, MessageBoxResult defaultResult)
         {
             // Owning the box by the wizard keeps it modal to that window.
-            return MessageBox.Show(_wizardDialog, message, "CenoPDF Setup", btn, icon, defaultResult);
+            return MessageBox.Show(_wizardDialog, message, Caption, btn, icon, defaultResult);
         }
 
         // Silent uninstall.
