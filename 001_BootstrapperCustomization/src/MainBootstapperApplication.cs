@@ -40,7 +40,7 @@ namespace BootstrapperCustomization
             }
         }
 
-        private ManualResetEvent _engineWordFinishedSignal;
+        private ManualResetEvent _engineWorkFinishedSignal;
 
         private WizardDialog _wizardDialog;
         public WizardDialog Wizard { get { return _wizardDialog; } }
@@ -151,14 +151,14 @@ namespace BootstrapperCustomization
             this.PlanComplete += new EventHandler<PlanCompleteEventArgs>(MainBootstapperApplication_PlanComplete);
             this.ApplyComplete += new EventHandler<ApplyCompleteEventArgs>(MainBootstapperApplication_ApplyComplete);
             // Created before Detect because the handlers Set it.
-            _engineWordFinishedSignal = new ManualResetEvent(false);
+            _engineWorkFinishedSignal = new ManualResetEvent(false);
 
             Engine.Log(LogLevel.Standard, "Start Detect()");
             Engine.Detect();
             Engine.Log(LogLevel.Standard, "Start WaitOne()");
             // There is no timeout, so this returns only when ApplyComplete or a failure handler
             // sets the signal.
-            _engineWordFinishedSignal.WaitOne();
+            _engineWorkFinishedSignal.WaitOne();
             Engine.Log(LogLevel.Standard, "Finished WaitOne()");
         }
 
@@ -188,7 +188,7 @@ namespace BootstrapperCustomization
             // space.
             string msg = String.Format("Installation failed. Error code: 0x{0:X8}", status);
             MainBootstapperApplication.Instance.Engine.Log(LogLevel.Error, msg);
-            _engineWordFinishedSignal.Set();
+            _engineWorkFinishedSignal.Set();
         }
 
         private void MainBootstapperApplication_PlanComplete(object sender, PlanCompleteEventArgs e)
@@ -216,7 +216,7 @@ namespace BootstrapperCustomization
                 FinalResult = e.Status;
                 string msg = String.Format("Apply successfully. Error code: 0x{0:X8}", e.Status);
                 MainBootstapperApplication.Instance.Engine.Log(LogLevel.Standard, msg);
-                _engineWordFinishedSignal.Set();
+                _engineWorkFinishedSignal.Set();
             }
             else
             {
