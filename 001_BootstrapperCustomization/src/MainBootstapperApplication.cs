@@ -86,8 +86,7 @@ namespace BootstrapperCustomization
             Engine.Log(LogLevel.Standard, "Get hwnd of main window.");
             // The handle is read after Show because WindowInteropHelper.Handle stays IntPtr.Zero
             // until the window has been shown.
-            WindowInteropHelper wih = new WindowInteropHelper(_wizardDialog);
-            _mainWindowsHandle = wih.Handle;
+            _mainWindowsHandle = new WindowInteropHelper(_wizardDialog).Handle;
             Engine.Log(LogLevel.Standard, "_mainWindowsHandle = " + _mainWindowsHandle.ToString());
 
             // Blocks until the dispatcher is shut down; FinalResult must be set before then,
@@ -127,10 +126,8 @@ namespace BootstrapperCustomization
         {
             // Invoke is synchronous, so a caller on an engine thread waits until the user closes
             // the box.
-            object res = Dispatcher.Invoke(new Func<string, MessageBoxButton, MessageBoxImage, MessageBoxResult,
+            return (MessageBoxResult)Dispatcher.Invoke(new Func<string, MessageBoxButton, MessageBoxImage, MessageBoxResult,
                 MessageBoxResult>(DoShowMessage), message, btn, icon, defaultResult);
-            
-            return (MessageBoxResult)res;
         }
 
         // This function must be called from main window.
