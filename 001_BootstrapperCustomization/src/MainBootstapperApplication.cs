@@ -181,8 +181,7 @@ namespace BootstrapperCustomization
         private void HandleSilentInstallError(int status)
         {
             FinalResult = status;
-            // X8 prints the two's complement, so a status of -1 gives "0x FFFFFFFF" without the
-            // space.
+            // X8 prints the two's complement, so a status of -1 gives "0xFFFFFFFF".
             string msg = String.Format("Installation failed. Error code: 0x{0:X8}", status);
             MainBootstapperApplication.Instance.Engine.Log(LogLevel.Error, msg);
             _engineWorkFinishedSignal.Set();
